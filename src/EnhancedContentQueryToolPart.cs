@@ -9,10 +9,6 @@ using System.ComponentModel;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
-using Microsoft.SharePoint.WebControls;
-using Microsoft.SharePoint.Security;
-using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint.Publishing;
 using Microsoft.SharePoint.Publishing.WebControls;
 
 namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart {
