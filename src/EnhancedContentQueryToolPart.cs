@@ -178,6 +178,13 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart {
       catch (Exception)
       {
       }
+      try
+      {
+        this.cqwp.ForceCheckout = this.forceCheckout.Checked;
+      }
+      catch (Exception)
+      {
+      }
       // The data source values come from the flat panel's TextBox controls, not from the section
       // fields.
       try
@@ -735,7 +742,7 @@ this.toolPanel.CssClass = "ms-ToolPartSpacing";
       TableRow row = new TableRow();
       TableCell cell = new TableCell();
 
-      cell.Controls.Add(new LiteralControl("<div class=\"UserSectionHead\"><b>" + "Data Source String:" + "</b></div>"));
+      cell.Controls.Add(new LiteralControl("<div class=\"UserSectionHead\"><b>" + "Data Source ID:" + "</b></div>"));
 
       cell.Controls.Add(new LiteralControl("<div class=\"UserSectionBody\"><div class=\"UserControlGroup\"><nobr>"));
 
