@@ -572,7 +572,7 @@ this.toolPanel.CssClass = "ms-ToolPartSpacing";
       TableRow row = new TableRow();
       TableCell cell = new TableCell();
 
-
+      cell.Controls.Add(new LiteralControl("<div class=\"UserSectionBody\"><div class=\"UserControlGroup\"><nobr>"));
 
       this.forceCheckout = new CheckBox();
       this.forceCheckout.Checked = this.cqwp.ForceCheckout;

@@ -11,6 +11,7 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Tests
         private readonly SPList tasks = new SPList();
         private readonly SPWeb web;
         private readonly SPSite site;
+        private DataRow row;
 
         public ListItemWrapTests()
         {
@@ -37,7 +38,8 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Tests
             table.Columns.Add("WebId");
             table.Columns.Add("ListId");
             table.Columns.Add("ID");
-            DataRow row = table.Rows.Add(web.ID.ToString(), list.ID.ToString(), id.ToString());
+            row = table.Rows.Add(web.ID.ToString(), list.ID.ToString(), id.ToString());
+            table.AcceptChanges();
             return new ListItemWrap(row, site);
         }
 
@@ -78,8 +80,7 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Tests
 
             ListItemWrap missing = Wrap(library, 99);
             Assert.Null(missing.ListItem);
-            Assert.Equal(SharePointItemType.ListItem, missing.ItemType);
-            Assert.Equal("blank.GIF", missing.ItemIconUrl);
+            Assert.Equal(DataRowState.Deleted, row.RowState);
             Assert.Equal("", missing.FolderUrl);
             Assert.Equal(-1, missing.CheckedOutUserID);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Web;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
@@ -36,8 +37,8 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
                 ItemID = int.Parse(dr["ID"].ToString());
 
                 // Opening by ID reaches any web in the site collection, so one SPSite serves every
-                // row.
-                using (SPWeb web = site.OpenWeb(WebID))
+                // row. The web stays open for ListItem's later loads and closes with the SPSite.
+                SPWeb web = site.OpenWeb(WebID);
                 {
                     SiteTitle = web.Title;
                     WebUrl = web.Url;
@@ -64,7 +65,14 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
                     {
                         // Any exception from the Items lookup, including one for an ID absent from
                         // Items, falls through to the folder collection.
-                        ListItem = list.Folders.GetItemById(ItemID);
+                        try
+                        {
+                            ListItem = list.Folders.GetItemById(ItemID);
+                        }
+                        catch (ArgumentException) // the ID is in neither collection: the item is gone
+                        {
+                            ListItem = null;
+                        }
                         if (ListItem == null)
                         {
                             //hide the removed items
@@ -293,9 +301,9 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
                         XmlDocument iconXml = new XmlDocument();
                         iconXml.Load(xmlPath);
 
-                        // The Key attribute is matched exactly and is case-sensitive. An XPath
-                        // error here falls through to the default below.
-                        XmlNode node = iconXml.DocumentElement.SelectSingleNode("//Mapping[@Key='" + ItemExtension + "']");
+                        // The Key attribute is matched exactly and is case-sensitive, as text, so
+                        // that a file name never becomes part of the XPath.
+                        XmlNode node = iconXml.DocumentElement.SelectNodes("//Mapping").Cast<XmlElement>().FirstOrDefault(m => m.GetAttribute("Key") == ItemExtension);
                         if (node != null)
                         {
 

@@ -25,11 +25,14 @@ namespace Microsoft.SharePoint
 
     public class SPWeb : IDisposable
     {
+        private readonly string url;
+        private bool disposed;
+
         public SPWeb(string title, string url, params SPList[] lists)
         {
             ID = Guid.NewGuid();
             Title = title;
-            Url = url;
+            this.url = url;
             Lists = new Dictionary<Guid, SPList>();
             foreach (SPList list in lists)
             {
@@ -40,13 +43,24 @@ namespace Microsoft.SharePoint
 
         public Guid ID { get; private set; }
         public string Title { get; private set; }
-        /// <summary>The absolute URL, such as "http://host/sites/a".</summary>
-        public string Url { get; private set; }
+        /// <summary>
+        /// The absolute URL, such as "http://host/sites/a". As in SharePoint, a disposed web no
+        /// longer serves it.
+        /// </summary>
+        public string Url
+        {
+            get
+            {
+                if (disposed) throw new InvalidOperationException("The web has been disposed");
+                return url;
+            }
+        }
         public string ServerRelativeUrl { get { return new Uri(Url).AbsolutePath; } }
         public IDictionary<Guid, SPList> Lists { get; private set; }
 
         public void Dispose()
         {
+            disposed = true;
         }
     }
 
