@@ -303,7 +303,8 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
 
                         // The Key attribute is matched exactly and is case-sensitive, as text, so
                         // that a file name never becomes part of the XPath.
-                        XmlNode node = iconXml.DocumentElement.SelectNodes("//Mapping").Cast<XmlElement>().FirstOrDefault(m => m.GetAttribute("Key") == ItemExtension);
+                        string extension = ItemExtension;
+                        XmlNode node = iconXml.DocumentElement.SelectNodes("//Mapping").Cast<XmlElement>().FirstOrDefault(m => m.GetAttribute("Key") == extension);
                         if (node != null)
                         {
 
