@@ -39,48 +39,46 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
                 // Opening by ID reaches any web in the site collection, so one SPSite serves every
                 // row. The web stays open for ListItem's later loads and closes with the SPSite.
                 SPWeb web = site.OpenWeb(WebID);
+                SiteTitle = web.Title;
+                WebUrl = web.Url;
+
+                SPList list = web.Lists[ListID];
+
+                try
                 {
-                    SiteTitle = web.Title;
-                    WebUrl = web.Url;
+                    //check if the item is a file
+                    ListItem = list.Items.GetItemById(ItemID);
+                    if (ListItem == null)
+                    {
+                        //hide the removed items
+                        dr.Delete(); // Removes non-existent list item from DataTable
+                    }
 
-                    SPList list = web.Lists[ListID];
-
+                    // A null File means the item is not a document.
+                    if (ListItem.File == null)
+                        ItemType = SharePointItemType.ListItem;
+                    else
+                        ItemType = SharePointItemType.Document;
+                }
+                catch //try if the item is referring to a folder
+                {
+                    // Any exception from the Items lookup, including one for an ID absent from
+                    // Items, falls through to the folder collection.
                     try
                     {
-                        //check if the item is a file
-                        ListItem = list.Items.GetItemById(ItemID);
-                        if (ListItem == null)
-                        {
-                            //hide the removed items
-                            dr.Delete(); // Removes non-existent list item from DataTable
-                        }
-
-                        // A null File means the item is not a document.
-                        if (ListItem.File == null)
-                            ItemType = SharePointItemType.ListItem;
-                        else
-                            ItemType = SharePointItemType.Document;
+                        ListItem = list.Folders.GetItemById(ItemID);
                     }
-                    catch //try if the item is referring to a folder
+                    catch (ArgumentException) // the ID is in neither collection: the item is gone
                     {
-                        // Any exception from the Items lookup, including one for an ID absent from
-                        // Items, falls through to the folder collection.
-                        try
-                        {
-                            ListItem = list.Folders.GetItemById(ItemID);
-                        }
-                        catch (ArgumentException) // the ID is in neither collection: the item is gone
-                        {
-                            ListItem = null;
-                        }
-                        if (ListItem == null)
-                        {
-                            //hide the removed items
-                            dr.Delete(); // Removes non-existent list item from DataTable
-                        }
-
-                        ItemType = SharePointItemType.Folder;
+                        ListItem = null;
                     }
+                    if (ListItem == null)
+                    {
+                        //hide the removed items
+                        dr.Delete(); // Removes non-existent list item from DataTable
+                    }
+
+                    ItemType = SharePointItemType.Folder;
                 }
             }
             //requested item may not always exist
@@ -91,10 +89,9 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart.Wrappers
         {
             get
             {
-                string web_url = ListItem.Web.Url;
                 // For example, a web URL ending "/sites/a" with item URL "Docs/Q 1.docx" gives
                 // ".../sites/a/Docs/Q%201.docx". This getter needs ListItem to be set.
-                return SPEncode.UrlEncodeAsUrl(web_url + "/" + ListItem.Url);
+                return SPEncode.UrlEncodeAsUrl(ListItem.Web.Url + "/" + ListItem.Url);
             }
         }
 
