@@ -101,11 +101,11 @@ namespace DALNOTIX.SP.EVNEREL.EnhancedContentQueryWebPart {
 
       cell.Controls.Add(new LiteralControl("<div class=\"UserSectionHead\">"));
 
-      var labelA = new Label();
+      var sectionLabel = new Label();
       // The label text is encoded here, so callers pass plain text, not markup.
-      labelA.Text = SPHttpUtility.HtmlEncode(label);
+      sectionLabel.Text = SPHttpUtility.HtmlEncode(label);
       cell.Controls.Add(new LiteralControl("<b>"));
-      cell.Controls.Add(labelA);
+      cell.Controls.Add(sectionLabel);
       cell.Controls.Add(new LiteralControl(":"));
       cell.Controls.Add(new LiteralControl("</b>"));
 
